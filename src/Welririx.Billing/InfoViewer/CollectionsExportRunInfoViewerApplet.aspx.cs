@@ -158,7 +158,7 @@ namespace Welririx.Billing
 
                 if (collectionsExportActivities != null)
                 {
-                    if (p_iCollectionsExportRunKey > 1)
+                    if (p_iCollectionsExportRunKey > NullDefault.IntDefault)
                     {
                         if (res.IsSuccess)
                         {

@@ -123,7 +123,7 @@ namespace Welririx.Billing
             Object lobjDirectDebitRunKey = this.GetControlValueContaining(m_COLLECTIONSEXPORTRUNKEYEditBox);
             if (lobjDirectDebitRunKey != null)
 			{
-				lobjResult += this.CallChildApplet(m_COLLECTIONEXPORTRUNKEYLOOKUPApplet,new EventDelegate(OnCloseCollectionsExportRunPopup), NullDefault.StringDefault, NullDefault.StringDefault, NullDefault.StringDefault, Converter.CastToInt(lobjDirectDebitRunKey));
+				lobjResult += this.CallChildApplet(m_COLLECTIONEXPORTRUNKEYLOOKUPApplet,new EventDelegate(OnCloseCollectionsExportRunPopup), Converter.CastToInt(lobjDirectDebitRunKey));
 			}
 			else
 			{

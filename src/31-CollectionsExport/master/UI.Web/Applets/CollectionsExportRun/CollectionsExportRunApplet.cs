@@ -325,6 +325,11 @@ namespace Welririx.Billing
 			return l_Result;
 		}
         
+		public Result OnClickCancel()
+		{
+			return HaltCollectionsExportRun();
+		}
+
 		public Result OnClickAddAnotherCollectionsExportRun()
 		{
 			Result l_Result = Result.Success;
@@ -820,6 +825,8 @@ namespace Welririx.Billing
                 l_objCollectionsExportRun.Schedule.TimeSchedule.StartingDate = DateTime.Now;
                 l_objCollectionsExportRun.Schedule.TimeSchedule.ScheduleType = TimeScheduleType.SpecifiedFrequency;
                 l_objCollectionsExportRun.Schedule.ScheduleStatus = Welririx.Core.BatchProcessing.BatchScheduleStatus.Active;
+                l_objCollectionsExportRun.InitiatedDateTime = ServerApplication.GetDateNow();
+                l_objCollectionsExportRun.InitiatedBy.EmployeeID = base.CurrentUser.Employee.EmployeeID;
 
             }
 
