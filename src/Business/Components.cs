@@ -19,7 +19,7 @@ namespace Welririx.Billing
         public string Description { get; set; }
         public string ExportFolder { get; set; }
 
-        public CollectionsExportSetup() { Code = NullDefault.StringDefault; }
+        public CollectionsExportSetup() { Code = Description = ExportFolder = NullDefault.StringDefault; }
 
         internal static CollectionsExportSetup FromRow(DataRow p_objRow)
         {

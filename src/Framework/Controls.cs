@@ -89,7 +89,7 @@ namespace Welririx.UI.Web.Controls
             {
                 foreach (IBoundControl l_objControl in AllControls().OfType<IBoundControl>())
                 {
-                    if (!(l_objControl is Label) && m_objPostData[((Control)l_objControl).UniqueID] != null)
+                    if (!string.IsNullOrEmpty(l_objControl.CompID) && !(l_objControl is Label) && m_objPostData[((Control)l_objControl).UniqueID] != null)
                         Applet.SetBoundValue(l_objControl.CompID, l_objControl.Property, l_objControl.Value);
                 }
             }
@@ -300,6 +300,17 @@ namespace Welririx.UI.Web.Controls
         public string Event { get; set; }
 
         public Button() : base(HtmlTextWriterTag.Button) { }
+
+        public override bool Visible
+        {
+            get { return base.Visible && ViewState["Hidden"] == null; }
+            set { base.Visible = value; ViewState["Hidden"] = value ? null : (object)true; }
+        }
+
+        protected override void Render(HtmlTextWriter p_objWriter)
+        {
+            if (Visible) base.Render(p_objWriter);
+        }
 
         public string GetEventName(string p_sArgument) { return Enabled ? Event : null; }
 
@@ -699,7 +710,7 @@ namespace Welririx.UI.Web.Controls
                 foreach (string l_sWord in m_eButtons == MessageBoxButton.Cancel ? new[] { "Yes", "No", "Cancel" } : new[] { "Yes", "No" })
                     l_sHtml += "<button type=\"submit\" name=\"__WEVENT\" value=\"" + ControlID + "|" + l_sWord + "\">" + l_sWord + "</button>";
             }
-            (p_objPage.Form ?? (Control)p_objPage).Controls.AddAt(0, new LiteralControl(l_sHtml + "</div>"));
+            (p_objPage.Form ?? (Control)p_objPage).Controls.Add(new LiteralControl(l_sHtml + "</div>"));
         }
     }
 
@@ -720,7 +731,7 @@ namespace Welririx.UI.Web.Controls
 
         internal override void Apply(Page p_objPage)
         {
-            (p_objPage.Form ?? (Control)p_objPage).Controls.AddAt(0, new LiteralControl(string.Format(
+            (p_objPage.Form ?? (Control)p_objPage).Controls.Add(new LiteralControl(string.Format(
                 "<a id=\"OpenWindow\" target=\"_blank\" href=\"{0}\">Open</a><script>window.open('{0}','_blank','width={1},height={2}');</script>",
                 m_sUrl, m_iWidth, m_iHeight)));
         }

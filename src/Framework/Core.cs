@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Web;
-using System.Web.Configuration;
 using System.Web.Hosting;
 using System.Xml;
 
@@ -105,8 +104,8 @@ namespace Welririx.Core
     }
 
     /// <summary>
-    /// The site's settings (Web.config appSettings) and files. Outside the web server (tests,
-    /// tools) the site folder is set in SiteFolder and its Web.config is read from there.
+    /// The site's settings (the appSettings of its Web.config, read in any thread) and files. Outside
+    /// the web server (tests, tools) the site folder is set in SiteFolder.
     /// </summary>
     public static class Site
     {
@@ -119,7 +118,6 @@ namespace Welririx.Core
 
         public static string Setting(string p_sKey)
         {
-            if (HostingEnvironment.IsHosted) return WebConfigurationManager.AppSettings[p_sKey];
             XmlDocument l_objConfig = new XmlDocument();
             l_objConfig.Load(MapPath("Web.config"));
             XmlElement l_objAdd = l_objConfig.SelectSingleNode("//appSettings/add[@key='" + p_sKey + "']") as XmlElement;

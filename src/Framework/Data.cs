@@ -127,6 +127,7 @@ namespace Welririx.Core.Data
         public static DataTable Query(SqliteCommand p_objCommand)
         {
             DataTable l_objTable = new DataTable();
+            new DataSet { EnforceConstraints = false }.Tables.Add(l_objTable);
             using (SqliteDataReader l_objReader = p_objCommand.ExecuteReader()) l_objTable.Load(l_objReader);
             return l_objTable;
         }
