@@ -9,8 +9,8 @@ SITE="$PWD/site"
 RUN="$PWD/.run/$PORT"
 [ -f site/bin/Welririx.dll ] || dotnet build Welririx.csproj >&2
 DB="$SITE/$(sed -n 's/.*key="DatabaseFile" value="\([^"]*\)".*/\1/p' site/Web.config)"
+mkdir -p "$RUN" "$(dirname "$DB")"
 [ -f "$DB" ] || sqlite3 "$DB" < site/Schema.sql
-mkdir -p "$RUN"
 rm -f "$RUN/fastcgi.sock"
 cat > "$RUN/nginx.conf" <<EOF
 user root;

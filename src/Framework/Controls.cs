@@ -64,6 +64,7 @@ namespace Welririx.UI.Web.Controls
         protected override NameValueCollection DeterminePostBackMode()
         {
             // Back from a child applet: the form as it was posted before the child opened.
+            if (m_objPostData != null) return m_objPostData;
             m_objPostData = Applet == null ? null : Applet.TakeSavedForm();
             return m_objPostData = m_objPostData ?? base.DeterminePostBackMode();
         }
