@@ -95,7 +95,7 @@ namespace Welririx.Tests
             Client l_objClient = InfoViewerAfterAScheduledRun(out l_iScheduledKey);
             string l_sLast = "Collections Export Run " + (l_iScheduledKey + 1);
             Assert.Contains(l_sLast, l_objClient.Post("btnNext").Text);
-            Assert.Contains("ended: Completed.", l_objClient.Post("tpCollectionsExportRun|tabLogs").Text);
+            Assert.Contains("ended: Completed", l_objClient.Post("tpCollectionsExportRun|tabLogs").Text);
             l_objClient.Post("btnPrevious");
             Assert.Contains("Collections Export Run " + l_iScheduledKey, l_objClient.Text);
             Assert.DoesNotContain("ended:", l_objClient.Text);
