@@ -302,17 +302,6 @@ namespace Welririx.UI.Web.Controls
 
         public Button() : base(HtmlTextWriterTag.Button) { }
 
-        public override bool Visible
-        {
-            get { return base.Visible && ViewState["Hidden"] == null; }
-            set { base.Visible = value; ViewState["Hidden"] = value ? null : (object)true; }
-        }
-
-        protected override void Render(HtmlTextWriter p_objWriter)
-        {
-            if (Visible) base.Render(p_objWriter);
-        }
-
         public string GetEventName(string p_sArgument) { return Enabled ? Event : null; }
 
         protected override void AddAttributesToRender(HtmlTextWriter p_objWriter)
