@@ -157,7 +157,8 @@ namespace Welririx.Core.BatchProcessing
         }
 
         /// <summary>
-        /// Moves the stored schedule from one of the given task statuses to another; false when it was in none of them.
+        /// Moves the stored schedule from one of the given task statuses to another; false when it was in none of them
+        /// or has already run (a run that has ended keeps its statuses).
         /// </summary>
         public static bool ChangeStatus(int p_iKey, BatchTaskStatus p_eTo, BatchTaskLastInvocationStatus p_eLastInvocation, params BatchTaskStatus[] p_aeFrom)
         {

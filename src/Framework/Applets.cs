@@ -270,7 +270,10 @@ namespace Welririx.UI.Web
             object l_objTarget = l_iLast < 0 ? CompList.GetByID(p_sCompID) : GetBoundValue(p_sCompID, p_sProperty.Substring(0, l_iLast));
             if (l_objTarget == null) return;
             PropertyInfo l_objProperty = l_objTarget.GetType().GetProperty(p_sProperty.Substring(l_iLast + 1));
-            l_objProperty.SetValue(l_objTarget, Convert.ChangeType(p_objValue, l_objProperty.PropertyType, CultureInfo.InvariantCulture), null);
+            Type l_objType = Nullable.GetUnderlyingType(l_objProperty.PropertyType) ?? l_objProperty.PropertyType;
+            bool l_bEmpty = Converter.CastToString(p_objValue).Length == 0 && l_objType != typeof(string);
+            l_objProperty.SetValue(l_objTarget, !l_bEmpty ? Convert.ChangeType(p_objValue, l_objType, CultureInfo.InvariantCulture)
+                : l_objType == l_objProperty.PropertyType && l_objType.IsValueType ? Activator.CreateInstance(l_objType) : null, null);
         }
         #endregion Framework
 

@@ -90,7 +90,8 @@ namespace Welririx.UI.Web.Controls
             {
                 foreach (IBoundControl l_objControl in AllControls().OfType<IBoundControl>())
                 {
-                    if (!string.IsNullOrEmpty(l_objControl.CompID) && !(l_objControl is Label) && m_objPostData[((Control)l_objControl).UniqueID] != null)
+                    if (!string.IsNullOrEmpty(l_objControl.CompID) && !(l_objControl is Label) && m_objPostData[((Control)l_objControl).UniqueID] != null
+                        && !(l_objControl is EditBox && !((EditBox)l_objControl).HoldsItsType))
                         Applet.SetBoundValue(l_objControl.CompID, l_objControl.Property, l_objControl.Value);
                 }
             }
@@ -261,6 +262,11 @@ namespace Welririx.UI.Web.Controls
             set { Text = FieldChecks.Format(value); }
         }
 
+        /// <summary>
+        /// Whether the text is one of the box's type (or empty); a box that does not hold its type is not written back.
+        /// </summary>
+        internal bool HoldsItsType { get { object l_objValue; return FieldChecks.TryParse(Text, DataType, out l_objValue); } }
+
         public string GetEventName(string p_sArgument) { return p_sArgument == "popup" ? PopupEvent : null; }
 
         protected override void Render(HtmlTextWriter p_objWriter)
@@ -281,7 +287,7 @@ namespace Welririx.UI.Web.Controls
         public string CompID { get; set; }
         public string Property { get; set; }
         public string Event { get; set; }
-        public object Value { get { return Text; } set { Text = Converter.CastToString(value); } }
+        public object Value { get { return Text; } set { Text = HttpUtility.HtmlEncode(Converter.CastToString(value)); } }
 
         public string GetEventName(string p_sArgument) { return Event; }
 

@@ -61,7 +61,23 @@ namespace Welririx.Tests
             Assert.Contains("There is no collections export setup with this code.", l_objClient.Text);
             l_objClient = StartCreate().Post("btnGenerate", "ebFromAmount", "500", "ebToAmount", "100");
             Assert.Contains("The To amount must be above the From amount.", l_objClient.Text);
+            l_objClient.Post("btnGenerate", "ebFromAmount", "abc");
+            Assert.Contains("Not a valid decimal.", l_objClient.Text);
+            Assert.Contains("value=\"500\" name=\"ebFromAmount\"", l_objClient.Html);
             Assert.Equal(l_iRuns, RunCount());
+        }
+
+        [Fact]
+        public void ARunHaltedBeforeItRanOrWithNoDataShowsTheSummary()
+        {
+            foreach (string l_sStatus in new[] { "was cancelled before run.", "had no run data." })
+            {
+                Client l_objClient = StartCreate().Post("rbProcessingMethod", "rbProcessingMethod", "1")
+                    .Post("btnGenerate", "ebCollectionsExportStartDateTime", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+                Db.Execute("UPDATE BatchSchedule SET LastInvocationStatus = @p0 WHERE BatchScheduleKey = (SELECT MAX(BatchScheduleKey) FROM BatchSchedule)",
+                           l_sStatus.StartsWith("was") ? BatchTaskLastInvocationStatus.HaltedBeforeRun : BatchTaskLastInvocationStatus.NoDataForRun);
+                Assert.Contains(l_sStatus, l_objClient.Post("btnRefresh").Text);
+            }
         }
 
         [Fact]

@@ -396,6 +396,8 @@ namespace Welririx.Billing
                     l_objCollectionsExportRun.Schedule.LastInvocationStatus == BatchTaskLastInvocationStatus.CompletedWithNoDataToRun ||
 					l_objCollectionsExportRun.Schedule.LastInvocationStatus == BatchTaskLastInvocationStatus.CompletedWithWarnings ||
 					l_objCollectionsExportRun.Schedule.LastInvocationStatus == BatchTaskLastInvocationStatus.TimedOut ||
+					l_objCollectionsExportRun.Schedule.LastInvocationStatus == BatchTaskLastInvocationStatus.HaltedBeforeRun ||
+					l_objCollectionsExportRun.Schedule.LastInvocationStatus == BatchTaskLastInvocationStatus.NoDataForRun ||
 					l_objCollectionsExportRun.Schedule.LastInvocationStatus == BatchTaskLastInvocationStatus.UnhandledException)
 				{
 					l_Result += CalculateCompletedValues();
