@@ -434,8 +434,7 @@ namespace Welririx.UI.Web
             bool l_bValid = true;
             foreach (EditBox l_objEditBox in Page.AllControls().OfType<EditBox>().Where(e => e.Enabled))
             {
-                object l_objValue;
-                if (!Welririx.Core.FieldValidation.FieldChecks.TryParse(l_objEditBox.Text, l_objEditBox.DataType, out l_objValue))
+                if (!l_objEditBox.HoldsItsType)
                 {
                     Page.AddCommand(new CmdSetValidationMsg(l_objEditBox.ClientID, "Not a valid " + l_objEditBox.DataType.ToLowerInvariant() + "."));
                     l_bValid = false;
