@@ -60,8 +60,8 @@ namespace Welririx.Billing
 		private const string _SETUPCODE_EditBox = "ebExportSetup";
         private const string _COLLECTIONSSTATUS_EditBox = "ebCollectionsStatus";
 		private const string _TOAMOUNT_EditBox = "ebToAmount";
-        private const string _COLLECTIONSSTATUSTODATE_EditBox = "ebCollectionStatusDate";
-        private const string _COLLECTIONSSTATUSFROMDATE_EditBox = "ebCollectionsStatusDateTo";
+        private const string _COLLECTIONSSTATUSFROMDATE_EditBox = "ebCollectionStatusDate";
+        private const string _COLLECTIONSSTATUSTODATE_EditBox = "ebCollectionsStatusDateTo";
 		private const string _GENERATE_ControlId = "btnGenerate";
 		private const string _COMPLETEDTIME_ControlId = "lblCompletedTime";
 		private const string _COMPLETEDSTATUS_ControlId = "lblCompletionStatus";
@@ -198,8 +198,8 @@ namespace Welririx.Billing
 									  _COLLECTIONSSTATUS_EditBox,
 									  _FROMAMOUNT_EditBox,
 									  _TOAMOUNT_EditBox,
-									  _COLLECTIONSSTATUSTODATE_EditBox,
-                                      _COLLECTIONSSTATUSFROMDATE_EditBox,
+									  _COLLECTIONSSTATUSFROMDATE_EditBox,
+                                      _COLLECTIONSSTATUSTODATE_EditBox,
 									  _STARTDATETIME_ControlId
 								  };
 
@@ -934,10 +934,10 @@ namespace Welririx.Billing
 		{
 			Result l_Result = Result.Success;
 
-			Label l_lblDelElapsedTime = FindControl(_ELAPSEDTIME_ControlId ) as Label;
-			if (l_lblDelElapsedTime != null)
+			Label l_lblElapsedTime = FindControl(_ELAPSEDTIME_ControlId ) as Label;
+			if (l_lblElapsedTime != null)
 			{
-				l_lblDelElapsedTime.Text = Welririx.Core.Converter.CastToString(this.GetStateValue(_ELAPSEDTIME_State));
+				l_lblElapsedTime.Text = Welririx.Core.Converter.CastToString(this.GetStateValue(_ELAPSEDTIME_State));
 			}
 			else
 			{
@@ -947,10 +947,10 @@ namespace Welririx.Billing
 	
 			if (l_Result.IsSuccess)
 			{
-				Label l_lblDelCompletedTime = FindControl(_COMPLETEDTIME_ControlId ) as Label;
-				if (l_lblDelCompletedTime != null)
+				Label l_lblCompletedTime = FindControl(_COMPLETEDTIME_ControlId ) as Label;
+				if (l_lblCompletedTime != null)
 				{
-					l_lblDelCompletedTime.Text = Welririx.Core.Converter.CastToString(this.GetStateValue(_COMPLETIONTIME_State));
+					l_lblCompletedTime.Text = Welririx.Core.Converter.CastToString(this.GetStateValue(_COMPLETIONTIME_State));
 				}
 				else
 				{
@@ -961,10 +961,10 @@ namespace Welririx.Billing
 
 			if (l_Result.IsSuccess)
 			{
-				Label l_lblDelCompletionStatus = FindControl(_COMPLETEDSTATUS_ControlId ) as Label;
-				if (l_lblDelCompletionStatus != null)
+				Label l_lblCompletionStatus = FindControl(_COMPLETEDSTATUS_ControlId ) as Label;
+				if (l_lblCompletionStatus != null)
 				{
-					l_lblDelCompletionStatus.Text = Welririx.Core.Converter.CastToString(this.GetStateValue(_COMPLETIONSTATUS_State));
+					l_lblCompletionStatus.Text = Welririx.Core.Converter.CastToString(this.GetStateValue(_COMPLETIONSTATUS_State));
 				}
 				else
 				{

@@ -306,7 +306,7 @@ namespace Welririx.Billing
                 // Display the relevant information in the screen after loading the data 
                 if (res.IsSuccess)
                 {
-                    res += this.DisplaySelectedPenaltyRunInformation();
+                    res += this.DisplaySelectedCollectionsExportRunInformation();
                 }
 
                 base.PerformToWindow = true;
@@ -386,7 +386,7 @@ namespace Welririx.Billing
 
                 if (res.IsSuccess)
                 {
-                    res += this.DisplaySelectedPenaltyRunInformation();
+                    res += this.DisplaySelectedCollectionsExportRunInformation();
                 }
 
                 base.PerformToWindow = true;
@@ -1155,7 +1155,7 @@ namespace Welririx.Billing
         ///		Result information from the method
         ///	</Returns>
         /// </AMWCommentHeader>
-        private Result DisplaySelectedPenaltyRunInformation()
+        private Result DisplaySelectedCollectionsExportRunInformation()
         {
             Result res = Result.Success;
             String sCurTabName = NullDefault.StringDefault;

@@ -50,17 +50,17 @@ namespace Welririx.Billing
 		/// <summary>
         /// Call this prior to CallChildApplet to set starting position in tree
 		/// </summary>
-        public Result InitView(int p_sCollectionsExportRunKey)
+        public Result InitView(int p_iCollectionsExportRunKey)
 		{
 			Result lobjResult = Result.Success;
 			
-            if (p_sCollectionsExportRunKey > NullDefault.IntDefault)
+            if (p_iCollectionsExportRunKey > NullDefault.IntDefault)
 			{
 				DBOperativeCollection lDboc = new DBOperativeCollection();
 
 				lDboc.Add(new Core.Data.IDOperativeByCommonID(m_PRODUCTFAMILY,
                     "CollectionsExportRun.CollectionsExportRunKey",
-					Core.Data.ComparisonOperator.Equals, p_sCollectionsExportRunKey));
+					Core.Data.ComparisonOperator.Equals, p_iCollectionsExportRunKey));
 
 				lobjResult += base.InitView(true, true,   this.PageUrl, lDboc);
  			}

@@ -120,10 +120,10 @@ namespace Welririx.Billing
 		{
 			Result lobjResult = Result.Success;
 
-            Object lobjDirectDebitRunKey = this.GetControlValueContaining(m_COLLECTIONSEXPORTRUNKEYEditBox);
-            if (lobjDirectDebitRunKey != null)
+            Object lobjCollectionsExportRunKey = this.GetControlValueContaining(m_COLLECTIONSEXPORTRUNKEYEditBox);
+            if (lobjCollectionsExportRunKey != null)
 			{
-				lobjResult += this.CallChildApplet(m_COLLECTIONEXPORTRUNKEYLOOKUPApplet,new EventDelegate(OnCloseCollectionsExportRunPopup), Converter.CastToInt(lobjDirectDebitRunKey));
+				lobjResult += this.CallChildApplet(m_COLLECTIONEXPORTRUNKEYLOOKUPApplet,new EventDelegate(OnCloseCollectionsExportRunPopup), Converter.CastToInt(lobjCollectionsExportRunKey));
 			}
 			else
 			{
@@ -135,15 +135,15 @@ namespace Welririx.Billing
 		/// <summary>
         /// Handle the popup return for the collections export run.
 		/// </summary>
-		/// <param name="p_objAssessmentRun"></param>
+		/// <param name="p_objCollectionsExportRun"></param>
 		/// <returns></returns>
-		public Result OnCloseCollectionsExportRunPopup(params Object[] p_objAssessmentRun)
+		public Result OnCloseCollectionsExportRunPopup(params Object[] p_objCollectionsExportRun)
 		{
 			Result lobjResult = Result.Success;
 
-			if (p_objAssessmentRun != null && p_objAssessmentRun.Length > NullDefault.IntDefault)
+			if (p_objCollectionsExportRun != null && p_objCollectionsExportRun.Length > NullDefault.IntDefault)
 			{
-                GridState lobjGridState = p_objAssessmentRun[0] as GridState;
+                GridState lobjGridState = p_objCollectionsExportRun[0] as GridState;
 				if (lobjGridState != null)
 				{
 					if (lobjGridState.SelectedRows.Count > NullDefault.IntDefault)
@@ -215,11 +215,11 @@ namespace Welririx.Billing
 			Object lobjInitiatedOndate = this.GetControlValueContaining(m_INITIATEDONEditBox);
 			if (lobjInitiatedOndate != null)
 			{
-                DateTime lPeriodTo = Convert.ToDateTime(lobjInitiatedOndate);
+                DateTime lPeriodFrom = Convert.ToDateTime(lobjInitiatedOndate);
 
-				if (lPeriodTo != NullDefault.DateTimeDefault)
+				if (lPeriodFrom != NullDefault.DateTimeDefault)
 				{
-					ldboc.Add( new Core.Data.IDOperativeByCommonID(m_PRODUCTFAMILY, "CollectionsExportRun.InitiatedDateTime", Core.Data.ComparisonOperator.GreaterThanEqual, lPeriodTo));
+					ldboc.Add( new Core.Data.IDOperativeByCommonID(m_PRODUCTFAMILY, "CollectionsExportRun.InitiatedDateTime", Core.Data.ComparisonOperator.GreaterThanEqual, lPeriodFrom));
 					bDoWhere = true;
 				}
 			}
