@@ -92,13 +92,13 @@ namespace Welririx.Billing
         #region Result Severity Levels
         private struct AppletResultCodes
         {
-            public const long NULLComponent = (long)0;
-            public const long NOTFOUNDControl = (long)1;
-            public const long FAILGeneric = (long)2;
-            public const long EXCEPTIONSystem = (long)3;
-            public const long EXPIREDDateTime = (long)4;
-            public const long EXCEPTIONCollectionsExportRun = (long)5;
-            public const long NOTFOUNDData = (long)6;
+            public const long NULLComponent = 0;
+            public const long NOTFOUNDControl = 1;
+            public const long FAILGeneric = 2;
+            public const long EXCEPTIONSystem = 3;
+            public const long EXPIREDDateTime = 4;
+            public const long EXCEPTIONCollectionsExportRun = 5;
+            public const long NOTFOUNDData = 6;
 
         }
         #endregion

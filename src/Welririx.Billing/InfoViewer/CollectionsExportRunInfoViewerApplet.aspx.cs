@@ -1305,7 +1305,7 @@ namespace Welririx.Billing
                     foreach (GridColumn column in gridState.Columns)
                     {
                         // look for the column that matches the current sorted column
-                        if (strCurrColumn == ((System.Web.UI.Control)column).ID)
+                        if (strCurrColumn == column.ID)
                         {
                             //we have a match
                             // need the Grid column
@@ -1313,12 +1313,12 @@ namespace Welririx.Billing
                             if (pager.CurrentSort[0].Direction == OrderByDirection.Ascend)
                             {
                                 pager.OrderBy = string.Format(CollectionsExportRunInfoViewerApplet._SortAsc,
-                                                            ((System.Web.UI.Control)column).ID);
+                                                            column.ID);
                             }
                             else
                             {
                                 pager.OrderBy = string.Format(CollectionsExportRunInfoViewerApplet._SortDesc,
-                                                            ((System.Web.UI.Control)column).ID);
+                                                            column.ID);
                             }
 
                             break;

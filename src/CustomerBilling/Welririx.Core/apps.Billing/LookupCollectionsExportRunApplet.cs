@@ -127,7 +127,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-                lobjResult += new Result(this, (long)LookupCollectionsExportRunApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Failure, "Unable to find control in OnClickAssessmentRunPopup().");
+                lobjResult += new Result(this, LookupCollectionsExportRunApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Failure, "Unable to find control in OnClickAssessmentRunPopup().");
 			}
 			return lobjResult;
 		}
@@ -153,7 +153,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-                    lobjResult += new Result(this, (long)LookupCollectionsExportRunApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Failure, "Unable to find GridState in OnCloseAssessmentRunPopup().");
+                    lobjResult += new Result(this, LookupCollectionsExportRunApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Failure, "Unable to find GridState in OnCloseAssessmentRunPopup().");
 				}
 			}
 
@@ -289,7 +289,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-                lobjResult += new Result(this, (long)LookupCollectionsExportRunApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Failure, "Navigation Bar control [SearchDefaultNavBar] could not be referenced in SetNavigationBarButtons().");
+                lobjResult += new Result(this, LookupCollectionsExportRunApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Failure, "Navigation Bar control [SearchDefaultNavBar] could not be referenced in SetNavigationBarButtons().");
 			}
 	
 			return lobjResult;
