@@ -273,7 +273,7 @@ namespace Welririx.UI.Web
             Type l_objType = Nullable.GetUnderlyingType(l_objProperty.PropertyType) ?? l_objProperty.PropertyType;
             bool l_bEmpty = Converter.CastToString(p_objValue).Length == 0 && l_objType != typeof(string);
             l_objProperty.SetValue(l_objTarget, !l_bEmpty ? Convert.ChangeType(p_objValue, l_objType, CultureInfo.InvariantCulture)
-                : l_objType == l_objProperty.PropertyType && l_objType.IsValueType ? Activator.CreateInstance(l_objType) : null, null);
+                : l_objProperty.PropertyType.IsValueType ? Activator.CreateInstance(l_objProperty.PropertyType) : null, null);
         }
         #endregion Framework
 
